@@ -1,0 +1,33 @@
+using System;
+
+namespace SelfUpdateHelper
+{
+    class MoveInfo
+    {
+        /// <summary>
+        /// This selects the move kind. Directory is 1, and File, the default, is 0.
+        /// </summary>
+        public enum Type
+        {
+            File = 0,
+
+            Directory
+        }
+
+        /// <summary>
+        /// Despite its name, this holds a Type value, not a bool.
+        /// </summary>
+        public MoveInfo.Type IsFile { get; set; }
+
+        public string srcPath { get; set; }
+
+        public string destPath { get; set; }
+
+        public MoveInfo()
+        {
+            IsFile = MoveInfo.Type.File;
+            srcPath = "";
+            destPath = "";
+        }
+    }
+}

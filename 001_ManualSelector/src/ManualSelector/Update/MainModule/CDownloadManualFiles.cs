@@ -7,7 +7,6 @@ using Lorvolin.Common.FileOperation;
 using Lorvolin.Common.HashSHA256;
 using Lorvolin.Common.NetworkAvailable;
 using Lorvolin.Common.Update;
-using Lorvolin.Common.ResourceString;
 using ManualSelector.Update.MainModule.Properties;
 
 namespace ManualSelector.Update.MainModule
@@ -116,17 +115,18 @@ namespace ManualSelector.Update.MainModule
 
             foreach (UpdateManualInfo manuInfo in listUpdateManualInfo)
             {
-                // Only entries still at None are started, so each completion can run this loop
+                // Only entries still at NotOperated are started, so each completion can run this loop
                 // again without repeating a download. At most one file is Operating at any time.
-                if (manuInfo.HasDownloaded == MANUUPDATE_RESULT.None)
+                if (manuInfo.HasDownloaded == MANUUPDATE_RESULT.NotOperated)
                 {
-                    // Start download manual file.
+                    // Start download manual file. It is Operating before the start, as the
+                    // download may complete before the start has returned.
+                    manuInfo.HasDownloaded = MANUUPDATE_RESULT.Operating;
                     if (startDownloadManualFile(manuInfo.DownloadPath, manuInfo.TempPath))
                     {
-                        manuInfo.HasDownloaded = MANUUPDATE_RESULT.Operating;
                         notifyDownloadProgress(listUpdateManualInfo, 0);
                         // One download at a time. The completion handler calls this method again
-                        // to pick up the next None entry.
+                        // to pick up the next NotOperated entry.
                         return;  // Please wait for progress.
                     }
                     else
@@ -307,10 +307,10 @@ namespace ManualSelector.Update.MainModule
 
             foreach (UpdateManualInfo manuInfo in listUpdateManualInfo)
             {
-                // A None move state lets each file be copied only once, even though this runs
+                // A NotOperated move state lets each file be copied only once, even though this runs
                 // after every download.
                 if ((manuInfo.HasDownloaded == MANUUPDATE_RESULT.Success) && 
-                    (manuInfo.HasMoved == MANUUPDATE_RESULT.None) &&
+                    (manuInfo.HasMoved == MANUUPDATE_RESULT.NotOperated) &&
                     CFileOperate.FileExists(manuInfo.TempPath))
                 {
                     if (moveManualFile(manuInfo.TempPath, manuInfo.LocalPath))

@@ -96,6 +96,24 @@ namespace ManuUpdate.Tests
         }
 
         [Fact]
+        public void ManualThatCannotBeCopied_IsPromptedFiveTimes_ThenFails()
+        {
+            string blocked = Path.Combine(dir, "blocked");
+            File.WriteAllText(blocked, "a file, not a folder");
+            string list = ManuUpdateRunner.WriteTargetList(dir, false, manual("one.txt", manualOne, Path.Combine(blocked, "one.txt")));
+
+            List<ManuUpdateRunner.Dialog> dialogs;
+            using (new TestHttpServer(new Dictionary<string, byte[]> { { "/manuals/one.txt", manualOne } }))
+            {
+                dialogs = ManuUpdateRunner.Run("/targetList:" + list);
+            }
+
+            Assert.Equal(Enumerable.Repeat(Resources.CloseManualFile, 5).Concat(new[] { Resources.ErrorDownloadFailed }), dialogs.Select(d => d.Message));
+            Assert.Equal(new[] { "one.txt|Failed|0.0 MB" }, dialogs.Last().Rows);
+            Assert.Equal(AppConstants.APP_RESULT_FAIL, Environment.ExitCode);
+        }
+
+        [Fact]
         public void ServerThatDoesNotAnswer_EndsWithUndo()
         {
             string list = ManuUpdateRunner.WriteTargetList(dir, false, manual("one.txt", manualOne, Path.Combine(dir, "one.txt")));

@@ -25,8 +25,8 @@ namespace ManualSelector.Update.MainModule
             this.Padding = new Padding(12);
 
             labelMessage.Text = message;
-            labelMessage.AutoSize = true;
-            labelMessage.MaximumSize = new Size(400, 0);
+            // Sized from the wrapped text, as a Label with AutoSize does not wrap under Mono.
+            labelMessage.Size = TextRenderer.MeasureText(message, labelMessage.Font, new Size(400, 0), TextFormatFlags.WordBreak);
             labelMessage.Location = new Point(12, 12);
 
             buttonOK.Text = Resources.OK;

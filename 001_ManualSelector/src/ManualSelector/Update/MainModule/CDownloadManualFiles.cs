@@ -316,11 +316,11 @@ namespace ManualSelector.Update.MainModule
                     if (moveManualFile(manuInfo.TempPath, manuInfo.LocalPath))
                     {
                         manuInfo.HasMoved = MANUUPDATE_RESULT.Success;
-                        notifyDownloadProgress(listUpdateManualInfo, 0);
                     }
                     else{
                         manuInfo.HasMoved = MANUUPDATE_RESULT.Failed;
                     }
+                    notifyDownloadProgress(listUpdateManualInfo, 0);
                 }
             }
         }

@@ -26,11 +26,13 @@ namespace ManuUpdate.Tests
             Assert.True(ini.AddPrivateProfileString("Server", "Url", "http://127.0.0.1/"));
             Assert.True(ini.AddPrivateProfileString("Server", "Retry", "-3"));
             Assert.True(ini.AddPrivateProfileString("Manual", "Name", "マニュアル"));
+            Assert.True(ini.AddPrivateProfileString("Manual", "Empty", ""));
 
             Assert.Equal("http://127.0.0.1/", ini.GetPrivateProfileString("Server", "Url", ""));
             Assert.Equal("マニュアル", ini.GetPrivateProfileString("Manual", "Name", ""));
             Assert.Equal("default", ini.GetPrivateProfileString("Server", "Missing", "default"));
-            Assert.Throws<CIniFile.CInifileException>(() => ini.GetPrivateProfileString("Server", "Missing", ""));
+            Assert.Equal("", ini.GetPrivateProfileString("Server", "Missing", ""));
+            Assert.Equal("", ini.GetPrivateProfileString("Manual", "Empty", "default"));
             Assert.Equal(-3, ini.GetPrivateProfileNumber("Server", "Retry", 5));
             Assert.Equal(5, ini.GetPrivateProfileNumber("Server", "Missing", 5));
             Assert.Equal(new[] { "Url", "Retry" }, ini.GetPrivateProfileKeys("Server", null));
@@ -53,6 +55,23 @@ namespace ManuUpdate.Tests
             Assert.Equal(0, ini.GetPrivateProfileNumber("Server", "Retry", -1));
             Assert.Equal(new[] { "" }, ini.GetPrivateProfileKeys("Server", null));
             Assert.False(File.Exists(Path.ChangeExtension(path, ".txt")));
+        }
+
+        [Fact]
+        public void PathWithUpperCaseIniExtension_IsKept()
+        {
+            string upperCasePath = Path.ChangeExtension(path, ".INI");
+            CIniFile ini = new CIniFile(upperCasePath);
+
+            try
+            {
+                Assert.True(ini.AddPrivateProfileString("Server", "Url", "x"));
+                Assert.Equal("x", ini.GetPrivateProfileString("Server", "Url", ""));
+            }
+            finally
+            {
+                File.Delete(upperCasePath);
+            }
         }
 
         [Fact]

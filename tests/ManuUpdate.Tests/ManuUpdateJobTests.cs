@@ -179,9 +179,6 @@ namespace ManuUpdate.Tests
                 Assert.Empty(dialogs);
                 Assert.Equal(AppConstants.APP_RESULT_UNDO, Environment.ExitCode);
             }
-            // The refused start keeps its Mutex handle open until it is collected.
-            GC.Collect();
-            GC.WaitForPendingFinalizers();
         }
     }
 }

@@ -88,10 +88,10 @@ namespace Lorvolin.Common.IniFile
             set
             {
                 string extension = System.IO.Path.GetExtension(value);
-                // Any path whose extension is not exactly ".ini" (case-sensitive) is silently
-                // ignored. The previous path is kept, or the path stays null, and every call then
-                // takes the "path is null" branch.
-                if (extension == ".ini")
+                // Any path whose extension is not ".ini", in any letter case, is silently ignored.
+                // The previous path is kept, or the path stays null, and every call then takes the
+                // "path is null" branch.
+                if (String.Equals(extension, ".ini", StringComparison.OrdinalIgnoreCase))
                 {
                     _iniFilePath = value;
                 }
@@ -174,11 +174,10 @@ namespace Lorvolin.Common.IniFile
             // Values longer than 1023 characters are cut off by the API to fit this capacity, and
             // no error is raised.
             StringBuilder sb = new StringBuilder(1024);
-            // A return value of 0 is treated as failure. So a key that exists with an empty value,
-            // or a missing key with an empty or null default, both throw CInifileException instead
-            // of returning "".
+            // The return value counts the characters copied, so 0 is a key that exists with an
+            // empty value, or a missing key with an empty or null default, and both return "".
             if (NativeMethods.GetPrivateProfileString(
-                lpAppName, lpKeyName, lpDefault, sb, (uint)sb.Capacity, IniFilePath) > 0)
+                lpAppName, lpKeyName, lpDefault, sb, (uint)sb.Capacity, IniFilePath) >= 0)
             {
                 // Success
                 cDebLog.OutWithTag(this, 1,
@@ -243,11 +242,16 @@ namespace Lorvolin.Common.IniFile
 
             // If nSize is too small, you will only get "NULL NULL" as returned value. 
             // That means you should fix nSize to avoid the overflow.
-            byte[] aTempArray = new byte[1024]; // maximum size is 32767
-            // Passing null as the key name asks for every key name in the section. If the
-            // 1024-byte buffer is too small, the list comes back cut short.
-            uint nSize = NativeMethods.GetPrivateProfileStringByByteArray(
-                    lpAppName, null, lpDefault, aTempArray, (uint)aTempArray.Length, this.IniFilePath);
+            byte[] aTempArray = new byte[1024];
+            // Passing null as the key name asks for every key name in the section. A list cut
+            // short returns the buffer size less 2, so it is read again into a buffer twice as large.
+            uint nSize;
+            while ((nSize = NativeMethods.GetPrivateProfileStringByByteArray(
+                    lpAppName, null, lpDefault, aTempArray, (uint)aTempArray.Length, this.IniFilePath))
+                    == aTempArray.Length - 2)
+            {
+                aTempArray = new byte[aTempArray.Length * 2];
+            }
             // An empty result gives a one-element array holding "", not an empty array, so callers
             // must check for that element.
             if (nSize == 0)
@@ -276,11 +280,17 @@ namespace Lorvolin.Common.IniFile
 
             // If nSize is too small, you will only get "NULL NULL" as returned value. 
             // That means you should fix nSize to avoid the overflow.
-            byte[] aTempArray = new byte[1024]; // maximum size is 32767
-            // Passing null for both section and key asks for every section name in the file. Bytes
-            // are decoded with the system ANSI code page, to match the A entry point.
-            uint nSize = NativeMethods.GetPrivateProfileStringByByteArray(
-                    null, null, lpDefault, aTempArray, (uint)aTempArray.Length, this.IniFilePath);
+            byte[] aTempArray = new byte[1024];
+            // Passing null for both section and key asks for every section name in the file, read
+            // again into a larger buffer while cut short as above. Bytes are decoded with the
+            // system ANSI code page, to match the A entry point.
+            uint nSize;
+            while ((nSize = NativeMethods.GetPrivateProfileStringByByteArray(
+                    null, null, lpDefault, aTempArray, (uint)aTempArray.Length, this.IniFilePath))
+                    == aTempArray.Length - 2)
+            {
+                aTempArray = new byte[aTempArray.Length * 2];
+            }
             if (nSize == 0)
             {
                 return new string[] { "" };

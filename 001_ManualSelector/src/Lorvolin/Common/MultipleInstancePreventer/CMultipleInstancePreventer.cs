@@ -17,10 +17,6 @@ namespace Lorvolin.Common.MultipleInstancePreventer
 			this.mMutexName = mutex_name;
             this.mCreateGlobal = IsGlobal;
 		}
-		~CMultipleInstancePreventer()
-		{
-			this.ReleaseMutex();
-		}
 		public void Dispose()
 		{
 			this.ReleaseMutex();
@@ -56,7 +52,7 @@ namespace Lorvolin.Common.MultipleInstancePreventer
 			try
 			{
 				// A false hasOwnership means another process already holds the name; this Mutex
-				// handle is then kept but never closed, as ReleaseMutex closes only owned handles.
+				// handle is then closed below, as ReleaseMutex closes only owned handles.
 				this.mMutexObject = new Mutex(true, this.mMutexName, out hasOwnership);
 			}
 			catch (WaitHandleCannotBeOpenedException ex)
@@ -89,6 +85,8 @@ namespace Lorvolin.Common.MultipleInstancePreventer
 			else
 			{
 				this.cDebLog.OutWithTag(this, 10, "Mutex has existed.");
+				this.mMutexObject.Close();
+				this.mMutexObject = null;
 				return false;
 			}
 			return true;

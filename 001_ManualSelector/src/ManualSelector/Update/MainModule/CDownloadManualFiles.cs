@@ -82,10 +82,9 @@ namespace ManualSelector.Update.MainModule
 
             // <Copy update file information to list value>
             listUpdateManualInfo.Clear();
-            // Only the reference is taken, so the state changes made below are seen by the caller
-            // through ListUpdateManualInfo. The Clear above empties the old private list, and at
-            // first that list is never the caller's.
-            listUpdateManualInfo = ListUpdateManualInfo;
+            // The items are shared, so the state changes made below are seen by the caller through
+            // ListUpdateManualInfo, and the Clear above never empties the caller's list.
+            listUpdateManualInfo.AddRange(ListUpdateManualInfo);
 
 
             CNetworkAvailable netAvailable = new CNetworkAvailable();

@@ -468,7 +468,10 @@ namespace ManualSelector.Update.MainModule
                 components.Dispose();
                 // cDownload stays null if the download never started, for example when getting the
                 // target list fails.
-                cDownload.Dispose();
+                if (null != cDownload)
+                {
+                    cDownload.Dispose();
+                }
             }
             base.Dispose(disposing);
         }

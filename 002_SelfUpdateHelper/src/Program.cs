@@ -115,10 +115,8 @@ namespace SelfUpdateHelper
                 }
             }
 
-            // IsNullOrWhiteSpace already covers the empty case, so both empty and blank values are
-            // rejected.
-            if (string.IsNullOrEmpty(processNameForWait) ||
-                string.IsNullOrWhiteSpace(processNameForWait))
+            // Both empty and blank values are rejected.
+            if (string.IsNullOrWhiteSpace(processNameForWait))
             {
                 cDebLog.OutWithTag("Check Option", 10, "Error : /waitProcess: option is not spcified.");
                 Environment.ExitCode = -1;
@@ -160,8 +158,7 @@ namespace SelfUpdateHelper
             }
 
 
-            if (string.IsNullOrEmpty(pathExecuteFileAfterUpdate) ||
-                string.IsNullOrWhiteSpace(pathExecuteFileAfterUpdate))
+            if (string.IsNullOrWhiteSpace(pathExecuteFileAfterUpdate))
             {
                 cDebLog.OutWithTag("Main", 10, "Error : /exePath: option is not spcified.");
                 Environment.ExitCode = -1;

@@ -128,7 +128,7 @@ namespace Lorvolin.Common.IniFile
         {
             // Every public member first checks that a usable .ini path has been accepted by
             // IniFilePath.
-            if (String.IsNullOrEmpty(this.IniFilePath) || String.IsNullOrEmpty(this.IniFilePath))
+            if (String.IsNullOrEmpty(this.IniFilePath))
             {
                 cDebLog.OutWithTag(this, 10, "Failed WritePrivateProfileString(). Inifile path is null.");
                 return false;
@@ -165,7 +165,7 @@ namespace Lorvolin.Common.IniFile
         {
             // Unlike the other members, a missing path here throws instead of returning a default
             // value.
-            if (String.IsNullOrEmpty(this.IniFilePath) || String.IsNullOrEmpty(this.IniFilePath))
+            if (String.IsNullOrEmpty(this.IniFilePath))
             {
                 cDebLog.OutWithTag(this, 10, "Failed GetPrivateProfileString(). Inifile path is null.");
                 throw new InvalidOperationException("ini file path is not specified.");
@@ -205,7 +205,7 @@ namespace Lorvolin.Common.IniFile
         {
             // With no path set, a negative default is replaced by 0, while a non-negative default
             // is returned as given.
-            if (String.IsNullOrEmpty(this.IniFilePath) || String.IsNullOrEmpty(this.IniFilePath))
+            if (String.IsNullOrEmpty(this.IniFilePath))
             {
                 cDebLog.OutWithTag(this, 10, "Failed GetPrivateProfileInt(). Inifile path is null.");
                 if (nDefault < 0)
@@ -234,7 +234,7 @@ namespace Lorvolin.Common.IniFile
 
         public string[] GetPrivateProfileKeys(string lpAppName, string lpDefault)
         {
-            if (String.IsNullOrEmpty(this.IniFilePath) || String.IsNullOrEmpty(this.IniFilePath))
+            if (String.IsNullOrEmpty(this.IniFilePath))
             {
                 cDebLog.OutWithTag(this, 10, "Failed GetPrivateProfileKeys(). Inifile path is null.");
                 return new string[] { "" };
@@ -272,7 +272,7 @@ namespace Lorvolin.Common.IniFile
         /// <returns></returns>
         public string[] GetPrivateProfileStringSections(string lpDefault)
         {
-            if (String.IsNullOrEmpty(this.IniFilePath) || String.IsNullOrEmpty(this.IniFilePath))
+            if (String.IsNullOrEmpty(this.IniFilePath))
             {
                 cDebLog.OutWithTag(this, 10, "Failed GetPrivateProfileKeys(). Inifile path is null.");
                 return new string[] { "" };
@@ -307,7 +307,7 @@ namespace Lorvolin.Common.IniFile
         /// <returns></returns>
         public bool DeletePrivateProfileKey(string lpAppName, string lpKeyName)
         {
-            if (String.IsNullOrEmpty(this.IniFilePath) || String.IsNullOrEmpty(this.IniFilePath))
+            if (String.IsNullOrEmpty(this.IniFilePath))
             {
                 cDebLog.OutWithTag(this, 10, "Failed GetPrivateProfileKeys(). Inifile path is null.");
                 return false;
@@ -338,7 +338,7 @@ namespace Lorvolin.Common.IniFile
         /// <returns></returns>
         public bool DeletePrivateProfileAllKeysInSection(string lpAppName)
         {
-            if (String.IsNullOrEmpty(this.IniFilePath) || String.IsNullOrEmpty(this.IniFilePath))
+            if (String.IsNullOrEmpty(this.IniFilePath))
             {
                 cDebLog.OutWithTag(this, 10, "Failed GetPrivateProfileKeys(). Inifile path is null.");
                 return false;

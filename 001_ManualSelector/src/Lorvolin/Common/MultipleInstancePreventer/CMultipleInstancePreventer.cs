@@ -25,7 +25,7 @@ namespace Lorvolin.Common.MultipleInstancePreventer
 		public bool GetMutex()
 		{
 			this.cDebLog.OutWithTag(this, 1, "Mutex name = {0}.", this.mMutexName);
-			if(string.IsNullOrWhiteSpace(this.mMutexName) || string.IsNullOrEmpty(this.mMutexName))
+			if(string.IsNullOrWhiteSpace(this.mMutexName))
 			{
 				this.cDebLog.OutWithTag(this, 10, "Mutex name is null or white space.");
 				return false;

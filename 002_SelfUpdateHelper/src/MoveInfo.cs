@@ -14,10 +14,7 @@ namespace SelfUpdateHelper
             Directory
         }
 
-        /// <summary>
-        /// Despite its name, this holds a Type value, not a bool.
-        /// </summary>
-        public MoveInfo.Type IsFile { get; set; }
+        public MoveInfo.Type MoveType { get; set; }
 
         public string srcPath { get; set; }
 
@@ -25,7 +22,7 @@ namespace SelfUpdateHelper
 
         public MoveInfo()
         {
-            IsFile = MoveInfo.Type.File;
+            MoveType = MoveInfo.Type.File;
             srcPath = "";
             destPath = "";
         }

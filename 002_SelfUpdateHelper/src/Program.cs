@@ -62,13 +62,13 @@ namespace SelfUpdateHelper
                     // treated as a file move.
                     if (item.Contains("/moveFile:"))
                     {
-                        mvInfo.IsFile = MoveInfo.Type.File;
+                        mvInfo.MoveType = MoveInfo.Type.File;
                         // Replace removes every occurrence of the tag, not only the first one.
                         strFilePath = item.Replace("/moveFile:", "");
                     }
                     else if ( item.Contains("/moveDir:"))
                     {
-                        mvInfo.IsFile = MoveInfo.Type.Directory;
+                        mvInfo.MoveType = MoveInfo.Type.Directory;
                         strFilePath = item.Replace("/moveDir:", "");
                     }
 
@@ -82,7 +82,7 @@ namespace SelfUpdateHelper
                     mvInfo.srcPath = parameter[0];
                     mvInfo.destPath = parameter[1];
 
-                    cDebLog.OutWithTag("Check Option", 10, "Move[{0}] {1}. \n\tsrc = {2}\n\tdest= {3}", listMoveInfo.Count, mvInfo.IsFile.ToString(), mvInfo.srcPath, mvInfo.destPath);
+                    cDebLog.OutWithTag("Check Option", 10, "Move[{0}] {1}. \n\tsrc = {2}\n\tdest= {3}", listMoveInfo.Count, mvInfo.MoveType.ToString(), mvInfo.srcPath, mvInfo.destPath);
 
                     listMoveInfo.Add(mvInfo);
                 }
@@ -211,25 +211,25 @@ namespace SelfUpdateHelper
             //
             foreach (MoveInfo item in listMoveInfo)
             {
-                if (item.IsFile == MoveInfo.Type.File)
+                if (item.MoveType == MoveInfo.Type.File)
                 {
                     // The source is deleted only after its copy succeeds. A failure stops the run,
                     // so entries that were already moved stay moved, and later entries are not
                     // touched.
                     if (!CFileOperate.CopyFile( item.srcPath, item.destPath, true))
                     {
-                        cDebLog.OutWithTag("Main", 10, "Failed move {0}. \n\tsrc = {1}\n\tdest= {2}", item.IsFile.ToString(), item.srcPath, item.destPath);
+                        cDebLog.OutWithTag("Main", 10, "Failed move {0}. \n\tsrc = {1}\n\tdest= {2}", item.MoveType.ToString(), item.srcPath, item.destPath);
                         Environment.ExitCode = -1;
                         LogAppEnd();
                         return;
                     }
                     CFileOperate.DeleteFile(item.srcPath);
                 }
-                else if (item.IsFile == MoveInfo.Type.Directory)
+                else if (item.MoveType == MoveInfo.Type.Directory)
                 {
                     if (!CFileOperate.CopyDirectory(item.srcPath, item.destPath, true))
                     {
-                        cDebLog.OutWithTag("Main", 10, "Failed move {0}. \n\tsrc = {1}\n\tdest= {2}", item.IsFile.ToString(), item.srcPath, item.destPath);
+                        cDebLog.OutWithTag("Main", 10, "Failed move {0}. \n\tsrc = {1}\n\tdest= {2}", item.MoveType.ToString(), item.srcPath, item.destPath);
                         Environment.ExitCode = -1;
                         LogAppEnd();
                         return;

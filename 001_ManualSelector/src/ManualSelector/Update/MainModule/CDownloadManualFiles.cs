@@ -338,8 +338,7 @@ namespace ManualSelector.Update.MainModule
             // still shown before giving up.
             for (int i = 0; i < 5; i++)
             {
-                // The third argument is passed as true. By the look of the call, that lets an
-                // existing manual be overwritten.
+                // An existing manual is overwritten.
                 if (CFileOperate.CopyFile(srcFile, destFile, true))
                 {
                     cDebLog.OutWithTag(this, 3, "copyManualFile() Succeeded.");

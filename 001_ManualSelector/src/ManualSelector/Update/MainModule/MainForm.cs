@@ -446,7 +446,7 @@ namespace ManualSelector.Update.MainModule
             string cmdLine = executeArgment + " " + additionalParam + " " + waitProcessFileName + " " + debugParam;
             using (CRunProcess cRunApp = new CRunProcess())
             {
-                // The boolean argument is passed as true, and any failure here is reported to the
+                // The helper is started through the shell, and any failure here is reported to the
                 // user before returning false.
                 if (false == cRunApp.StartProcess(executePath, cmdLine, true, null, ProcessWindowStyle.Normal))
                 {
